@@ -21,9 +21,9 @@ public class GameManager : MonoBehaviour
 
     void Awake()
     {
-        // The duplicate still starts the coroutine before being destroyed; Destroy takes effect at
-        // the end of the frame.
-        if (singleton == null) singleton = this; else { Destroy(gameObject); StartCoroutine(WaitForSingleton()); return; }
+        // The singleton waits for the network handler; a duplicate is destroyed at the end of the
+        // frame.
+        if (singleton == null) { singleton = this; StartCoroutine(WaitForSingleton()); } else { Destroy(gameObject); return; }
     }
 
     IEnumerator WaitForSingleton()

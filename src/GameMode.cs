@@ -1,0 +1,7 @@
+public enum GameMode
+{
+    NONE,
+    Deathmatch,
+    Team_Deathmatch,
+    Snipers_Only
+}

@@ -1,0 +1,6 @@
+public enum RotateXYZ
+{
+    x,
+    y,
+    z
+}
