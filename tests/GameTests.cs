@@ -8,13 +8,14 @@ using Object = UnityEngine.Object;
 
 public class GameTests
 {
-    // A game run that has signed in, clicked the words given (Teams, then Host) and run two frames.
+    // A game run that has signed in, clicked the words given (Teams, then Host) and run the frames
+    // that the gun takes to be ready to fire.
     public static Runner Hosting(string clicks = "Host")
     {
         var game = new Runner("game");
         game.Step("");
         foreach (var name in clicks.Split(' ')) game.Step("click:" + name);
-        game.Step("x2");
+        game.Step("x12");
         return game;
     }
 
