@@ -303,7 +303,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random(1);
+        static System.Random random = new System.Random();
 
         // Both ends included, as in the engine.
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
