@@ -20,7 +20,7 @@ public class GameTests
     }
 
     public static T Local<T>() where T : NetworkBehaviour => Object.FindObjectsOfType<T>().First(c => c.IsOwner);
-    static Health Player(ulong id) => Object.FindObjectsOfType<Health>().First(h => h.OwnerClientId == id);
+    public static Health Player(ulong id) => Object.FindObjectsOfType<Health>().First(h => h.OwnerClientId == id);
 
     [Fact]
     public void Lobby_shows_once_signed_in()

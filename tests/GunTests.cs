@@ -13,7 +13,6 @@ public class GunTests
         return game;
     }
 
-    static Health Player(ulong id) => Object.FindObjectsOfType<Health>().First(h => h.OwnerClientId == id);
     static Transform Part(string name) => Local<Weapon_Controller>().GetComponentsInChildren<Transform>().First(t => t.gameObject.name == name);
 
     // The largest of a rotation's angles from rest, and whether two positions are within 0.01.
