@@ -46,7 +46,7 @@ public class GroundAnimations : NetworkBehaviour
             transform.localRotation = Quaternion.Slerp(transform.localRotation, finalRot, Time.deltaTime * aimPos.speed);
             return;
         }
-        else crosshair.color = new Color(255, 255, 255, Mathf.Lerp(crosshair.color.a, 125, Time.deltaTime * aimPos.speed));
+        else crosshair.color = new Color(255, 255, 255, Mathf.Lerp(crosshair.color.a, 125f / 255, Time.deltaTime * aimPos.speed));
 
         switch (mc.state)
         {

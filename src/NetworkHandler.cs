@@ -5,7 +5,7 @@ public class NetworkHandler : NetworkBehaviour
 {
     public static NetworkHandler singleton;
     
-    public static NetworkVariable<bool> isReady = new NetworkVariable<bool>(false);
+    public NetworkVariable<bool> isReady = new NetworkVariable<bool>(false);
     
     public NetworkVariable<GameMode> gameMode = new NetworkVariable<GameMode>(GameMode.NONE);
     
@@ -27,6 +27,12 @@ public class NetworkHandler : NetworkBehaviour
             DontDestroyOnLoad(this);
         }
         else Destroy(this.gameObject);
+    }
+
+    public override void OnDestroy()
+    {
+        NetworkManager.Singleton.OnClientConnectedCallback -= OnClientConnected;
+        base.OnDestroy();
     }
 
     void OnClientConnected(ulong obj)

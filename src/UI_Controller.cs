@@ -20,36 +20,47 @@ public class UI_Controller : MonoBehaviour
 
     private void Start()
     {
+        ServicesSetup.OnRelayCreate += OnRelayCreate;
+        ServicesSetup.OnRelayJoined += OnRelayJoined;
+
         host.onClick.AddListener(() =>
         {
             ServicesSetup.CreateRelay();
-            ServicesSetup.OnRelayCreate += (sender, e) =>
-            {
-                GameObject nhll = Instantiate(networkHandlerPrefab, Vector3.zero, Quaternion.identity);
-                nhll.GetComponent<NetworkObject>().Spawn();
-            
-                code.text = ServicesSetup.joinCode;
-                joinOrHostUI.SetActive(false);
-                inGameUI.SetActive(true);
-                Debug.Log(ServicesSetup.joinCode);
-            };
         });
         
         client.onClick.AddListener(() =>
         {
             ServicesSetup.JoinRelay(input.text);
-            ServicesSetup.OnRelayJoined += (sender, e) =>
-            {
-                code.text = ServicesSetup.joinCode;
-                joinOrHostUI.SetActive(false);
-                inGameUI.SetActive(true);
-            };
         });
+    }
+
+    private void OnRelayCreate(object sender, System.EventArgs e)
+    {
+        GameObject nhll = Instantiate(networkHandlerPrefab, Vector3.zero, Quaternion.identity);
+        nhll.GetComponent<NetworkObject>().Spawn();
+    
+        code.text = ServicesSetup.joinCode;
+        joinOrHostUI.SetActive(false);
+        inGameUI.SetActive(true);
+        Debug.Log(ServicesSetup.joinCode);
+    }
+
+    private void OnRelayJoined(object sender, System.EventArgs e)
+    {
+        code.text = ServicesSetup.joinCode;
+        joinOrHostUI.SetActive(false);
+        inGameUI.SetActive(true);
     }
 
     private void OnDisable()
     {
         client.onClick.RemoveAllListeners();
         host.onClick.RemoveAllListeners();
+    }
+
+    private void OnDestroy()
+    {
+        ServicesSetup.OnRelayCreate -= OnRelayCreate;
+        ServicesSetup.OnRelayJoined -= OnRelayJoined;
     }
 }

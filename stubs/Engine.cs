@@ -395,6 +395,7 @@ namespace UnityEngine
             go.activeSelf = false;
             go.Refresh();
             foreach (var child in go.transform.children.ToList()) Kill(child.gameObject);
+            foreach (var b in go.components.OfType<MonoBehaviour>()) if (b.awoken) Send(b, "OnDestroy");
             go.dead = true;
             go.components.ForEach(c => c.dead = true);
             go.transform.parent = null;

@@ -1,5 +1,6 @@
 // Stand-in for Unity Netcode for GameObjects and Unity Transport, written from the game's callers: one
-// process and no wire. StartHost makes this process the server and client 0 and spawns its player;
+// process and no wire. StartHost makes this process the server and client 0 and spawns its player, and
+// refuses once it is running;
 // StartClient makes it a client that spawns its own player, standing in for the host's spawn reaching
 // it; ConnectClient (host-facing) joins another client to this host. A ServerRpc runs at once.
 using System;
@@ -63,6 +64,7 @@ namespace Unity.Netcode
         public bool IsServer => NetworkManager.Singleton.IsServer;
         public bool IsOwnedByServer => NetworkObject?.OwnerClientId == NetworkManager.ServerClientId;
         public ulong OwnerClientId => NetworkObject?.OwnerClientId ?? 0;
+        public virtual void OnDestroy() { }
     }
 
     public class NetworkClient
@@ -85,6 +87,7 @@ namespace Unity.Netcode
 
         public bool StartHost()
         {
+            if (IsServer) return false;
             IsServer = true;
             LocalClientId = ServerClientId;
             Connect(ServerClientId, PlayerPrefab.transform.position);

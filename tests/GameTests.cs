@@ -76,7 +76,17 @@ public class GameTests
     [Fact]
     public void Team_deathmatch_fills_the_smaller_team()
     {
-        var game = Hosting("Teams Host");
+        // Host clicked twice before the relay answers: one handler a relay, each code logged once; the
+        // second handler is a duplicate, destroyed.
+        var game = new Runner("game");
+        game.Step("");
+        game.Step("click:Teams");
+        var log = new StringWriter();
+        var error = Console.Error;
+        Console.SetError(log);
+        try { game.Step("click:Host click:Host x12"); }
+        finally { Console.SetError(error); }
+        Assert.Single(log.ToString().Split('\n'), line => line.Trim() == Get(game.Status, "code"));
         game.Step("join:0,1,5");
         Assert.Contains("mode=Team_Deathmatch team1=[0,2] team2=[1]", game.Step("join:0,1,8"));
         foreach (ulong id in new ulong[] { 0, 1, 2 })
