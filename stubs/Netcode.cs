@@ -1,8 +1,8 @@
 // Stand-in for Unity Netcode for GameObjects and Unity Transport, written from the game's callers: one
 // process and no wire. StartHost makes this process the server and client 0 and spawns its player, and
-// refuses once it is running;
-// StartClient makes it a client that spawns its own player, standing in for the host's spawn reaching
-// it; ConnectClient (host-facing) joins another client to this host. A ServerRpc runs at once.
+// refuses once it is running; StartClient makes it a client that spawns its own player, standing in for
+// the host's spawn reaching it; ConnectClient (host-facing) joins another client to this host. A
+// ServerRpc runs at once.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
