@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class Bobbing : NetworkBehaviour
 {
-    [HideInInspector] public float movementMultiplayer = 0;
+    [HideInInspector] public float movementMultiplier = 0;
     [HideInInspector] public BobbingVars vars;
     [HideInInspector] public bool useBobbing;
     private Vector3 pos;
@@ -28,7 +28,7 @@ public class Bobbing : NetworkBehaviour
     {
         // When idle or not owned, the weapon eases back to its rest position and the cycle
         // restarts from zero.
-        if (!useBobbing || movementMultiplayer == 0 || !IsOwner)
+        if (!useBobbing || movementMultiplier == 0 || !IsOwner)
         {
             transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.zero, Time.deltaTime * 6);
             timer = 0;
@@ -48,6 +48,6 @@ public class Bobbing : NetworkBehaviour
         // Fixed rate 15 smooths toward the bob target, while rate 6 handles the return to rest.
         transform.localPosition = Vector3.Lerp(transform.localPosition, targetPos, Time.deltaTime * 15);
         // The phase advances with input size, so no input stops the cycle.
-        timer += Time.deltaTime * vars.speed * movementMultiplayer;
+        timer += Time.deltaTime * vars.speed * movementMultiplier;
     }
 }

@@ -53,6 +53,6 @@ public class Bobbing_Controller : NetworkBehaviour
         if (!bobbing.useBobbing) return;
         // Normalizing makes any nonzero input count as 1, so bob speed does not scale with stick
         // tilt.
-        bobbing.movementMultiplayer = mc.moveInput.normalized.magnitude;
+        bobbing.movementMultiplier = mc.moveInput.normalized.magnitude;
     }
 }
