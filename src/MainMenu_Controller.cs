@@ -31,7 +31,7 @@ public class MainMenu_Controller : MonoBehaviour
 
         StartCoroutine(Initialize_Routine());
 
-        input.MenuKeybinds.Back.performed += ctx => ReturnTePrevMenu();
+        input.MenuKeybinds.Back.performed += ctx => ReturnToPrevMenu();
         input.MenuKeybinds.Enable();
     }
 
@@ -48,7 +48,7 @@ public class MainMenu_Controller : MonoBehaviour
         Application.Quit();
     }
 
-    private void ReturnTePrevMenu()
+    private void ReturnToPrevMenu()
     {
         // A prevMenuID of -1 marks a menu with no parent.
         if (currentMenu.prevMenuID == -1) return;                                           // If there is no prev, return.
