@@ -35,13 +35,13 @@ public class NetworkHandler : NetworkBehaviour
         base.OnDestroy();
     }
 
-    void OnClientConnected(ulong obj)
+    void OnClientConnected(ulong clientId)
     {
         OnClientHasConnected?.Invoke(null, null);
         Debug.Log("OnConnected event");
         if (!IsServer) return;
         
-        Health playerhealth = NetworkManager.Singleton.ConnectedClients[obj].PlayerObject.GetComponent<Health>();
+        Health playerhealth = NetworkManager.Singleton.ConnectedClients[clientId].PlayerObject.GetComponent<Health>();
         Vector3 color = Vector3.one;
         int index = -1;
         
@@ -50,10 +50,10 @@ public class NetworkHandler : NetworkBehaviour
         {
             case GameMode.Deathmatch:
                 color = new Vector3(Random.Range(0f, 1f), Random.Range(0f, 1f), Random.Range(0f, 1f));
-                if(!team1.Contains(obj)) team1.Add(obj);
+                if(!team1.Contains(clientId)) team1.Add(clientId);
                 break;
             case GameMode.Team_Deathmatch:
-                index = JoinTeam(obj);
+                index = JoinTeam(clientId);
                 if (index == 0) color = new Vector3(Random.Range(0.7f ,1f), Random.Range(0f, 0.5f), Random.Range(0f, 0.5f));
                 else color = new Vector3(Random.Range(0f, 0.5f), Random.Range(0f, 0.5f), Random.Range(0.7f ,1f));
                 break;

@@ -36,8 +36,8 @@ public class UI_Controller : MonoBehaviour
 
     private void OnRelayCreate(object sender, System.EventArgs e)
     {
-        GameObject nhll = Instantiate(networkHandlerPrefab, Vector3.zero, Quaternion.identity);
-        nhll.GetComponent<NetworkObject>().Spawn();
+        GameObject networkHandler = Instantiate(networkHandlerPrefab, Vector3.zero, Quaternion.identity);
+        networkHandler.GetComponent<NetworkObject>().Spawn();
     
         code.text = ServicesSetup.joinCode;
         joinOrHostUI.SetActive(false);

@@ -191,14 +191,14 @@ public class Wallrunning : MonoBehaviour
         }
     }
 
-    void StopWallrun(bool check)
+    void StopWallrun(bool jumpedOff)
     {
         mc.useChangeState = true;
         mc.state = Movement_Controller.PlayerState.Airborne;
         
         mc._gravity = 13.53f;
 
-        if (check)
+        if (jumpedOff)
         {
             rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z) + (left ? mainHit[0].normal : mainHit[1].normal) * jumpOffImpulse.x + Vector3.up * jumpOffImpulse.y;
             _cooldownTimer = cooldownTime;
