@@ -90,8 +90,7 @@ public class Wallrunning : MonoBehaviour
             disp *= -1;
         }
         
-        Vector3 mainVel = rb.velocity;
-        if (mainVel.magnitude > (13f) || Mathf.Abs(rb.velocity.y) > 4) // clamping speed to avoid insane runs up walls
+        if (rb.velocity.magnitude > 13f || Mathf.Abs(rb.velocity.y) > 4) // clamping speed to avoid insane runs up walls
         {
             // dampens speed by 50%
             Debug.Log("dampened");
